@@ -1,0 +1,411 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using CamBam;
+using CamBam.CAD;
+using CamBam.UI;
+using CamBam.Util;
+using CamBam.Geom;
+using System.Windows.Forms;
+
+public class GroupPlugin
+{
+	static ICADView view = CamBamUI.MainUI.ActiveView;
+	static CADFile myfile = CamBamUI.MainUI.ActiveView.CADFile;
+	static bool _called = false;
+	static bool _disablegroups = false;
+	static bool wait = false;
+	static List<Entity> list = new List<Entity>();
+	static string txt;
+
+	public static void InitPlugin(CamBamUI ui)
+	{
+		ThisApplication.TopWindow.Load += TopWindow_Load;
+		
+		ToolStripSeparator SEP1 = new ToolStripSeparator();
+		ui.Menus.mnuEdit.DropDownItems.Add(SEP1);
+		ToolStripMenuItem plugin = new ToolStripMenuItem();
+		plugin.Text = "Group";
+		plugin.Click += plugin_clicked;
+		ui.Menus.mnuEdit.DropDownItems.Add(plugin);
+		ToolStripMenuItem plugin2 = new ToolStripMenuItem();
+		plugin2.Text = "UnGroup";
+		plugin2.Click += plugin_clicked2;
+		ui.Menus.mnuEdit.DropDownItems.Add(plugin2);
+		ToolStripMenuItem plugin3 = new ToolStripMenuItem();
+		plugin3.Text = "Remove From Group";
+		plugin3.Click += plugin_clicked3;
+		ui.Menus.mnuEdit.DropDownItems.Add(plugin3);
+		ToolStripMenuItem plugin4 = new ToolStripMenuItem();
+		plugin4.Text = "Add To Group";
+		plugin4.Click += plugin_clicked4;
+		ui.Menus.mnuEdit.DropDownItems.Add(plugin4);
+		ToolStripMenuItem plugin5 = new ToolStripMenuItem();
+		plugin5.Text = "Copy Group";
+		plugin5.Click += plugin_clicked5;
+		ui.Menus.mnuEdit.DropDownItems.Add(plugin5);
+		
+		view.Selection.SelectionChanged += SelectionChanged;
+	}
+	
+	/// <summary>
+	/// Adds the five toolbar buttons to the first ViewToolStrip in the top panel of the first
+	/// ToolStripContainer, then stops searching.
+	/// </summary>
+	static void TopWindow_Load(object sender, EventArgs e)
+	{
+		Form myWindow = ThisApplication.TopWindow;
+		
+		foreach (Control ctrl in myWindow.Controls)
+		{
+			if (ctrl is ToolStripContainer)
+			{
+				ToolStripContainer mycontainer = (ToolStripContainer)ctrl;
+				foreach (Control control in mycontainer.TopToolStripPanel.Controls)
+				{
+					if (control is ViewToolStrip)
+					{
+						ViewToolStrip myToolStrip = control as ViewToolStrip;
+						ToolStripItem Group = myToolStrip.Items.Add("");
+						Group.Click += Group_Click;
+						Group.ToolTipText = TextTranslation.Translate("Group");
+						Group.Image = MyNamespace.Resource1.group;
+
+						Group = myToolStrip.Items.Add("");
+						Group.Click += UnGroup_Click;
+						Group.ToolTipText = TextTranslation.Translate("UnGroup");
+						Group.Image = MyNamespace.Resource1.ungroup;
+						
+						Group = myToolStrip.Items.Add("");
+						Group.Click += Remove_Click;
+						Group.ToolTipText = TextTranslation.Translate("Remove From Group");
+						Group.Image = MyNamespace.Resource1.remove;
+						
+						Group = myToolStrip.Items.Add("");
+						Group.Click += Add_Click;
+						Group.ToolTipText = TextTranslation.Translate("Add To Group");
+						Group.Image = MyNamespace.Resource1.add;
+
+						Group = myToolStrip.Items.Add("");
+						Group.Click += Copy_Click;
+						Group.ToolTipText = TextTranslation.Translate("Copy Group");
+						Group.Image = MyNamespace.Resource1.copy;
+						
+						break;
+					}
+				}
+				break;
+			}
+		}
+	}
+	
+	static void plugin_clicked(object sender, EventArgs e)
+	{
+		Group();
+	}
+
+	static void plugin_clicked2(object sender, EventArgs e)
+	{
+		UnGroup();
+	}
+	
+	static void plugin_clicked3(object sender, EventArgs e)
+	{
+		RemoveFromGroup();
+	}
+	
+	static void plugin_clicked4(object sender, EventArgs e)
+	{
+		AddToGroup();
+	}
+	
+	static void plugin_clicked5(object sender, EventArgs e)
+	{
+		CopyGroup();
+	}
+	
+	static void Group_Click(object sender, EventArgs e)
+	{
+		Group();
+	}
+	
+	static void Remove_Click(object sender, EventArgs e)
+	{
+		RemoveFromGroup();
+	}
+	
+	static void Add_Click(object sender, EventArgs e)
+	{
+		AddToGroup();
+	}
+	
+	static void UnGroup_Click(object sender, EventArgs e)
+	{
+		UnGroup();
+	}
+	
+	static void Copy_Click(object sender, EventArgs e)
+	{
+		CopyGroup();
+	}
+	
+	static void EntityAdd_OnReturnOK (object sender, EventArgs e)
+	{
+		// Keeps a copy of the picked entities, because the second pick replaces the selection
+		// before the tag is applied.
+		list.Clear();
+		if (sender is EntitySelectEditMode==true)
+		{
+			foreach (Entity oob in (object[])view.SelectedEntities)
+			{
+				list.Add(oob);
+			}
+		}
+		wait = false;
+	}
+	
+	static void GroupSelect_OnReturnOK (object sender, EventArgs e)
+	{
+		string ToToup = null;
+		if (sender is EntitySelectEditMode==true)
+		{
+			// The group tag comes from the second pick; the entities collected in list then get
+			// that tag.
+			ToToup = GroupSelected();
+			if (ToToup==null) return;
+			foreach (Entity oob in list)
+			{
+				oob.Tag = ToToup;
+				oob.Update();
+				CamBamUI.MainUI.ObjectProperties.Refresh();
+			}
+		}
+		_disablegroups = false;
+	}
+	
+	static void OnReturnCancel (object sender, EventArgs e)
+	{
+		_disablegroups = false;
+		wait = false;
+	}
+
+	static void EntityRemove_OnReturnOK (object sender, EventArgs e)
+	{
+		if (sender is EntitySelectEditMode==true)
+		{
+			// Clears the tag of each picked entity, which takes it out of its group.
+			UnGroup();
+		}
+		_disablegroups = false;
+	}
+
+	/// <summary>
+	/// Selecting any member of a group also selects every entity on any layer with the same Tag.
+	/// Membership is only an equal Tag string; a null Tag means ungrouped.
+	/// </summary>
+	static void SelectionChanged(object sender, EventArgs e)
+	{
+		// During the Add and Remove pick modes this expansion is off, so single members of a group
+		// can be picked.
+		if (_disablegroups)	return;
+		// Adding to view.Selection below raises SelectionChanged again; this flag stops the
+		// handler from running inside itself.
+		if (_called) return;
+		
+		_called = true;
+		// File events are suspended while the selection grows, then resumed before the file is
+		// marked modified.
+		myfile.SuspendEvents = true;
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		foreach (Entity oob in (object[])view.SelectedEntities)
+		{
+			txt = oob.Tag;
+			if (txt != null)
+			{
+				foreach (Layer pppp in myfile.Layers)
+				{
+					foreach (Entity ooo in pppp.Entities)
+					{
+						if (ooo.Tag == txt) view.Selection.Add(ooo);
+					}
+				}
+			}
+		}
+		myfile.SuspendEvents = false;
+		myfile.Modified = true;
+		_called = false;
+	}
+
+	static void CopyGroup()
+	{
+		string ToBeGrouped = null;
+		// The file is read again from the active view on each action, because the value stored at
+		// load time may refer to a different file.
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		if (((object[])view.SelectedEntities).Length == 0) 
+			{
+				ErrorMessage(1);
+				return;
+			}
+		ToBeGrouped = GroupSelected();
+		if (ToBeGrouped == null) return;
+		Entity MyClone;
+		// The copy gets a new unused tag, so it forms its own group rather than joining the
+		// source. For group "A" the tag is "A- Copy" followed by the first number that no entity
+		// uses, such as "A- Copy1".
+		string test = ToBeGrouped + "- Copy";
+		string name = ToBeGrouped + "- Copy1";
+		int num = 1;
+		while (HasGroup(name) == true)
+		{
+			name = test + num;
+			num++;
+		}
+		foreach (Entity oob in (object[])view.SelectedEntities)
+		{
+			MyClone = oob.Clone();
+			MyClone.Tag = name;
+			MyClone.Update();
+			CamBamUI.MainUI.ObjectProperties.Refresh();
+			myfile.Add(MyClone);
+		}
+		myfile.Modified = true;
+	}
+
+	static void Group()
+	{
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		// A group needs at least two entities.
+		if (((object[])view.SelectedEntities).Length < 2) 
+			{
+				ErrorMessage(2);
+				return;
+			}
+		// Picks the first tag of the form "Group" plus a number that no entity in the file uses,
+		// such as "Group1", then "Group2".
+		var name = "Group";
+		var new_name = "Group1";
+		int num = 1;
+		while (HasGroup(new_name) == true)
+		{
+			new_name = name + num;
+			num++;
+		}
+		foreach (Entity oob in (object[])view.SelectedEntities)
+		{
+			oob.Tag = new_name;
+			oob.Update();
+			CamBamUI.MainUI.ObjectProperties.Refresh();
+		}
+		myfile.Modified = true;
+	}
+
+	static void UnGroup()
+	{
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		if (((object[])view.SelectedEntities).Length == 0) 
+			{
+				ErrorMessage(1);
+				return;
+			}
+		foreach (Entity oob in (object[])view.SelectedEntities)
+		{
+			oob.Tag = null;
+			oob.Update();
+			CamBamUI.MainUI.ObjectProperties.Refresh();
+		}
+		myfile.Modified = true;
+	}
+	
+	static void RemoveFromGroup()
+	{
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		_disablegroups = true;
+		var select = new EntitySelectEditMode(CamBamUI.MainUI.ActiveView);
+		select.DefaultValue = null;
+		select.Prompt = TextTranslation.Translate(
+			"Select objects to remove, then press Enter or Esc to cancel");
+		select.OnReturnOK += EntityRemove_OnReturnOK;
+		select.OnReturnCancel += OnReturnCancel;
+		view.SetEditMode(select);
+		view.RepaintEditMode();
+	}
+
+	static void AddToGroup()
+	{
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		_disablegroups = true;
+		var select = new EntitySelectEditMode(CamBamUI.MainUI.ActiveView);
+		select.DefaultValue = null;
+		select.Prompt = TextTranslation.Translate(
+			"Select objects to add, then press Enter or Esc to cancel");
+		select.OnReturnOK += EntityAdd_OnReturnOK;
+		select.OnReturnCancel += OnReturnCancel;
+		view.SetEditMode(select);
+		view.RepaintEditMode();
+		// Waits here, pumping messages, until the first pick ends; OnReturnOK and OnReturnCancel
+		// both clear wait. Clearing it anywhere else would start the group pick early.
+		wait = true;
+		while (wait==true)
+		{
+			Application.DoEvents();
+		}
+		// Expansion is on again, so picking one member of the target group selects the whole
+		// group.
+		_disablegroups = false;
+		var select2 = new EntitySelectEditMode(CamBamUI.MainUI.ActiveView);
+		select2.DefaultValue = null;
+		select2.Prompt = TextTranslation.Translate(
+			"Select Group, then press Enter or Esc to cancel");
+		select2.OnReturnOK += GroupSelect_OnReturnOK;
+		select2.OnReturnCancel += OnReturnCancel;
+		view.SetEditMode(select2);
+		view.RepaintEditMode();
+	}
+	
+	/// <summary>
+	/// Searches every layer of the active file for an entity carrying this exact tag.
+	/// </summary>
+	static bool HasGroup(string TagName)
+	{
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		foreach (Layer pppp in myfile.Layers)
+		{
+			foreach (Entity ooo in pppp.Entities)
+			{
+				if (ooo.Tag == TagName) return true;
+			}
+		}
+		return false;
+	}
+	
+	/// <summary>
+	/// Returns the Tag of the last entity in the selection, so a mixed selection takes the last
+	/// one's group. Shows a message and returns null when that Tag is null or nothing is selected.
+	/// </summary>
+	static string GroupSelected()
+	{
+		string name = null;
+		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		foreach (Entity oob in (object[])view.SelectedEntities)
+		{
+			name = oob.Tag;
+		}
+		if (name == null)
+		{
+			MessageBox.Show(TextTranslation.Translate(
+				"That was not a Group"));
+			return null;
+		}
+		else return name;
+	}
+	
+	/// <summary>
+	/// The number is the minimum selection size that the action needs.
+	/// </summary>
+	static void ErrorMessage(int number)
+	{
+		MessageBox.Show(TextTranslation.Translate(
+		"Select at least " + number + " Entity"));
+	}
+}
