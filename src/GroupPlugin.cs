@@ -213,10 +213,11 @@ public class GroupPlugin
 		if (_called) return;
 		
 		_called = true;
-		// File events are suspended while the selection grows, then resumed before the file is
-		// marked modified.
+		// File events are suspended while the selection grows, then resumed; a pick changes no
+		// entity, so the file keeps the modified state it had.
 		myfile.SuspendEvents = true;
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
+		bool modified = myfile.Modified;
 		foreach (Entity oob in (object[])view.SelectedEntities)
 		{
 			txt = oob.Tag;
@@ -232,7 +233,7 @@ public class GroupPlugin
 			}
 		}
 		myfile.SuspendEvents = false;
-		myfile.Modified = true;
+		myfile.Modified = modified;
 		_called = false;
 	}
 
@@ -350,6 +351,8 @@ public class GroupPlugin
 		{
 			Application.DoEvents();
 		}
+		// OnReturnCancel also clears _disablegroups: Esc in the first pick ends the add here.
+		if (_disablegroups == false) return;
 		// Expansion is on again, so picking one member of the target group selects the whole
 		// group.
 		_disablegroups = false;

@@ -200,6 +200,18 @@ public class GroupPluginTests
 		Assert.Equal(new[] { 3, 4 }, Picked());
 		Press(Keys.Enter);
 		Assert.Equal(new[] { "A", "A", null, "A", "A", null }, Tags());
+		// Esc in the first pick ends the add: no group pick follows, and the earlier add's
+		// entities keep their tag.
+		Tag("B", 2, 5);
+		During(() =>
+		{
+			Press(Keys.Escape);
+			return true;
+		}, () => Menu("Add To Group").PerformClick());
+		Assert.Equal("", View.PromptLabel.Text);
+		Pick(5);
+		Press(Keys.Enter);
+		Assert.Equal(new[] { "A", "A", "B", "A", "A", "B" }, Tags());
 	}
 
 	[Fact]
