@@ -22,8 +22,8 @@ public class GroupPlugin
 	{
 		ThisApplication.TopWindow.Load += TopWindow_Load;
 		
-		ToolStripSeparator SEP1 = new ToolStripSeparator();
-		ui.Menus.mnuEdit.DropDownItems.Add(SEP1);
+		ToolStripSeparator separator = new ToolStripSeparator();
+		ui.Menus.mnuEdit.DropDownItems.Add(separator);
 		ToolStripMenuItem plugin = new ToolStripMenuItem();
 		plugin.Text = "Group";
 		plugin.Click += plugin_clicked;
@@ -156,9 +156,9 @@ public class GroupPlugin
 		list.Clear();
 		if (sender is EntitySelectEditMode==true)
 		{
-			foreach (Entity oob in (object[])view.SelectedEntities)
+			foreach (Entity entity in (object[])view.SelectedEntities)
 			{
-				list.Add(oob);
+				list.Add(entity);
 			}
 		}
 		wait = false;
@@ -166,17 +166,17 @@ public class GroupPlugin
 	
 	static void GroupSelect_OnReturnOK (object sender, EventArgs e)
 	{
-		string ToToup = null;
+		string groupTag = null;
 		if (sender is EntitySelectEditMode==true)
 		{
 			// The group tag comes from the second pick; the entities collected in list then get
 			// that tag.
-			ToToup = GroupSelected();
-			if (ToToup==null) return;
-			foreach (Entity oob in list)
+			groupTag = GroupSelected();
+			if (groupTag==null) return;
+			foreach (Entity entity in list)
 			{
-				oob.Tag = ToToup;
-				oob.Update();
+				entity.Tag = groupTag;
+				entity.Update();
 				CamBamUI.MainUI.ObjectProperties.Refresh();
 			}
 		}
@@ -218,16 +218,16 @@ public class GroupPlugin
 		myfile.SuspendEvents = true;
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
 		bool modified = myfile.Modified;
-		foreach (Entity oob in (object[])view.SelectedEntities)
+		foreach (Entity entity in (object[])view.SelectedEntities)
 		{
-			txt = oob.Tag;
+			txt = entity.Tag;
 			if (txt != null)
 			{
-				foreach (Layer pppp in myfile.Layers)
+				foreach (Layer layer in myfile.Layers)
 				{
-					foreach (Entity ooo in pppp.Entities)
+					foreach (Entity member in layer.Entities)
 					{
-						if (ooo.Tag == txt) view.Selection.Add(ooo);
+						if (member.Tag == txt) view.Selection.Add(member);
 					}
 				}
 			}
@@ -239,7 +239,7 @@ public class GroupPlugin
 
 	static void CopyGroup()
 	{
-		string ToBeGrouped = null;
+		string groupTag = null;
 		// The file is read again from the active view on each action, because the value stored at
 		// load time may refer to a different file.
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
@@ -248,23 +248,23 @@ public class GroupPlugin
 				ErrorMessage(1);
 				return;
 			}
-		ToBeGrouped = GroupSelected();
-		if (ToBeGrouped == null) return;
+		groupTag = GroupSelected();
+		if (groupTag == null) return;
 		Entity MyClone;
 		// The copy gets a new unused tag, so it forms its own group rather than joining the
 		// source. For group "A" the tag is "A- Copy" followed by the first number that no entity
 		// uses, such as "A- Copy1".
-		string test = ToBeGrouped + "- Copy";
-		string name = ToBeGrouped + "- Copy1";
+		string prefix = groupTag + "- Copy";
+		string name = groupTag + "- Copy1";
 		int num = 1;
 		while (HasGroup(name) == true)
 		{
-			name = test + num;
+			name = prefix + num;
 			num++;
 		}
-		foreach (Entity oob in (object[])view.SelectedEntities)
+		foreach (Entity entity in (object[])view.SelectedEntities)
 		{
-			MyClone = oob.Clone();
+			MyClone = entity.Clone();
 			MyClone.Tag = name;
 			MyClone.Update();
 			CamBamUI.MainUI.ObjectProperties.Refresh();
@@ -284,18 +284,18 @@ public class GroupPlugin
 			}
 		// Picks the first tag of the form "Group" plus a number that no entity in the file uses,
 		// such as "Group1", then "Group2".
-		var name = "Group";
+		var prefix = "Group";
 		var new_name = "Group1";
 		int num = 1;
 		while (HasGroup(new_name) == true)
 		{
-			new_name = name + num;
+			new_name = prefix + num;
 			num++;
 		}
-		foreach (Entity oob in (object[])view.SelectedEntities)
+		foreach (Entity entity in (object[])view.SelectedEntities)
 		{
-			oob.Tag = new_name;
-			oob.Update();
+			entity.Tag = new_name;
+			entity.Update();
 			CamBamUI.MainUI.ObjectProperties.Refresh();
 		}
 		myfile.Modified = true;
@@ -309,10 +309,10 @@ public class GroupPlugin
 				ErrorMessage(1);
 				return;
 			}
-		foreach (Entity oob in (object[])view.SelectedEntities)
+		foreach (Entity entity in (object[])view.SelectedEntities)
 		{
-			oob.Tag = null;
-			oob.Update();
+			entity.Tag = null;
+			entity.Update();
 			CamBamUI.MainUI.ObjectProperties.Refresh();
 		}
 		myfile.Modified = true;
@@ -372,11 +372,11 @@ public class GroupPlugin
 	static bool HasGroup(string TagName)
 	{
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
-		foreach (Layer pppp in myfile.Layers)
+		foreach (Layer layer in myfile.Layers)
 		{
-			foreach (Entity ooo in pppp.Entities)
+			foreach (Entity entity in layer.Entities)
 			{
-				if (ooo.Tag == TagName) return true;
+				if (entity.Tag == TagName) return true;
 			}
 		}
 		return false;
@@ -390,9 +390,9 @@ public class GroupPlugin
 	{
 		string name = null;
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
-		foreach (Entity oob in (object[])view.SelectedEntities)
+		foreach (Entity entity in (object[])view.SelectedEntities)
 		{
-			name = oob.Tag;
+			name = entity.Tag;
 		}
 		if (name == null)
 		{
