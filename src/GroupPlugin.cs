@@ -24,26 +24,26 @@ public class GroupPlugin
 		
 		ToolStripSeparator separator = new ToolStripSeparator();
 		ui.Menus.mnuEdit.DropDownItems.Add(separator);
-		ToolStripMenuItem plugin = new ToolStripMenuItem();
-		plugin.Text = "Group";
-		plugin.Click += plugin_clicked;
-		ui.Menus.mnuEdit.DropDownItems.Add(plugin);
-		ToolStripMenuItem plugin2 = new ToolStripMenuItem();
-		plugin2.Text = "UnGroup";
-		plugin2.Click += plugin_clicked2;
-		ui.Menus.mnuEdit.DropDownItems.Add(plugin2);
-		ToolStripMenuItem plugin3 = new ToolStripMenuItem();
-		plugin3.Text = "Remove From Group";
-		plugin3.Click += plugin_clicked3;
-		ui.Menus.mnuEdit.DropDownItems.Add(plugin3);
-		ToolStripMenuItem plugin4 = new ToolStripMenuItem();
-		plugin4.Text = "Add To Group";
-		plugin4.Click += plugin_clicked4;
-		ui.Menus.mnuEdit.DropDownItems.Add(plugin4);
-		ToolStripMenuItem plugin5 = new ToolStripMenuItem();
-		plugin5.Text = "Copy Group";
-		plugin5.Click += plugin_clicked5;
-		ui.Menus.mnuEdit.DropDownItems.Add(plugin5);
+		ToolStripMenuItem groupItem = new ToolStripMenuItem();
+		groupItem.Text = "Group";
+		groupItem.Click += GroupItem_Click;
+		ui.Menus.mnuEdit.DropDownItems.Add(groupItem);
+		ToolStripMenuItem unGroupItem = new ToolStripMenuItem();
+		unGroupItem.Text = "UnGroup";
+		unGroupItem.Click += UnGroupItem_Click;
+		ui.Menus.mnuEdit.DropDownItems.Add(unGroupItem);
+		ToolStripMenuItem removeItem = new ToolStripMenuItem();
+		removeItem.Text = "Remove From Group";
+		removeItem.Click += RemoveItem_Click;
+		ui.Menus.mnuEdit.DropDownItems.Add(removeItem);
+		ToolStripMenuItem addItem = new ToolStripMenuItem();
+		addItem.Text = "Add To Group";
+		addItem.Click += AddItem_Click;
+		ui.Menus.mnuEdit.DropDownItems.Add(addItem);
+		ToolStripMenuItem copyItem = new ToolStripMenuItem();
+		copyItem.Text = "Copy Group";
+		copyItem.Click += CopyItem_Click;
+		ui.Menus.mnuEdit.DropDownItems.Add(copyItem);
 		
 		view.Selection.SelectionChanged += SelectionChanged;
 	}
@@ -66,30 +66,30 @@ public class GroupPlugin
 					if (control is ViewToolStrip)
 					{
 						ViewToolStrip myToolStrip = control as ViewToolStrip;
-						ToolStripItem Group = myToolStrip.Items.Add("");
-						Group.Click += Group_Click;
-						Group.ToolTipText = TextTranslation.Translate("Group");
-						Group.Image = MyNamespace.Resource1.group;
+						ToolStripItem button = myToolStrip.Items.Add("");
+						button.Click += Group_Click;
+						button.ToolTipText = TextTranslation.Translate("Group");
+						button.Image = MyNamespace.Resource1.group;
 
-						Group = myToolStrip.Items.Add("");
-						Group.Click += UnGroup_Click;
-						Group.ToolTipText = TextTranslation.Translate("UnGroup");
-						Group.Image = MyNamespace.Resource1.ungroup;
+						button = myToolStrip.Items.Add("");
+						button.Click += UnGroup_Click;
+						button.ToolTipText = TextTranslation.Translate("UnGroup");
+						button.Image = MyNamespace.Resource1.ungroup;
 						
-						Group = myToolStrip.Items.Add("");
-						Group.Click += Remove_Click;
-						Group.ToolTipText = TextTranslation.Translate("Remove From Group");
-						Group.Image = MyNamespace.Resource1.remove;
+						button = myToolStrip.Items.Add("");
+						button.Click += Remove_Click;
+						button.ToolTipText = TextTranslation.Translate("Remove From Group");
+						button.Image = MyNamespace.Resource1.remove;
 						
-						Group = myToolStrip.Items.Add("");
-						Group.Click += Add_Click;
-						Group.ToolTipText = TextTranslation.Translate("Add To Group");
-						Group.Image = MyNamespace.Resource1.add;
+						button = myToolStrip.Items.Add("");
+						button.Click += Add_Click;
+						button.ToolTipText = TextTranslation.Translate("Add To Group");
+						button.Image = MyNamespace.Resource1.add;
 
-						Group = myToolStrip.Items.Add("");
-						Group.Click += Copy_Click;
-						Group.ToolTipText = TextTranslation.Translate("Copy Group");
-						Group.Image = MyNamespace.Resource1.copy;
+						button = myToolStrip.Items.Add("");
+						button.Click += Copy_Click;
+						button.ToolTipText = TextTranslation.Translate("Copy Group");
+						button.Image = MyNamespace.Resource1.copy;
 						
 						break;
 					}
@@ -99,27 +99,27 @@ public class GroupPlugin
 		}
 	}
 	
-	static void plugin_clicked(object sender, EventArgs e)
+	static void GroupItem_Click(object sender, EventArgs e)
 	{
 		Group();
 	}
 
-	static void plugin_clicked2(object sender, EventArgs e)
+	static void UnGroupItem_Click(object sender, EventArgs e)
 	{
 		UnGroup();
 	}
 	
-	static void plugin_clicked3(object sender, EventArgs e)
+	static void RemoveItem_Click(object sender, EventArgs e)
 	{
 		RemoveFromGroup();
 	}
 	
-	static void plugin_clicked4(object sender, EventArgs e)
+	static void AddItem_Click(object sender, EventArgs e)
 	{
 		AddToGroup();
 	}
 	
-	static void plugin_clicked5(object sender, EventArgs e)
+	static void CopyItem_Click(object sender, EventArgs e)
 	{
 		CopyGroup();
 	}
