@@ -154,9 +154,9 @@ public class GroupPlugin
 		// Keeps a copy of the picked entities, because the second pick replaces the selection
 		// before the tag is applied.
 		list.Clear();
-		if (sender is EntitySelectEditMode==true)
+		if (sender is EntitySelectEditMode)
 		{
-			foreach (Entity entity in (object[])view.SelectedEntities)
+			foreach (Entity entity in view.SelectedEntities)
 			{
 				list.Add(entity);
 			}
@@ -167,7 +167,7 @@ public class GroupPlugin
 	static void GroupSelect_OnReturnOK (object sender, EventArgs e)
 	{
 		string groupTag = null;
-		if (sender is EntitySelectEditMode==true)
+		if (sender is EntitySelectEditMode)
 		{
 			// The group tag comes from the second pick; the entities collected in list then get
 			// that tag.
@@ -191,7 +191,7 @@ public class GroupPlugin
 
 	static void EntityRemove_OnReturnOK (object sender, EventArgs e)
 	{
-		if (sender is EntitySelectEditMode==true)
+		if (sender is EntitySelectEditMode)
 		{
 			// Clears the tag of each picked entity, which takes it out of its group.
 			UnGroup();
@@ -218,7 +218,7 @@ public class GroupPlugin
 		myfile.SuspendEvents = true;
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
 		bool modified = myfile.Modified;
-		foreach (Entity entity in (object[])view.SelectedEntities)
+		foreach (Entity entity in view.SelectedEntities)
 		{
 			txt = entity.Tag;
 			if (txt != null)
@@ -243,7 +243,7 @@ public class GroupPlugin
 		// The file is read again from the active view on each action, because the value stored at
 		// load time may refer to a different file.
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
-		if (((object[])view.SelectedEntities).Length == 0) 
+		if (view.SelectedEntities.Length == 0) 
 			{
 				ErrorMessage(1);
 				return;
@@ -257,12 +257,12 @@ public class GroupPlugin
 		string prefix = groupTag + "- Copy";
 		string name = groupTag + "- Copy1";
 		int num = 1;
-		while (HasGroup(name) == true)
+		while (HasGroup(name))
 		{
 			name = prefix + num;
 			num++;
 		}
-		foreach (Entity entity in (object[])view.SelectedEntities)
+		foreach (Entity entity in view.SelectedEntities)
 		{
 			MyClone = entity.Clone();
 			MyClone.Tag = name;
@@ -277,7 +277,7 @@ public class GroupPlugin
 	{
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
 		// A group needs at least two entities.
-		if (((object[])view.SelectedEntities).Length < 2) 
+		if (view.SelectedEntities.Length < 2) 
 			{
 				ErrorMessage(2);
 				return;
@@ -287,12 +287,12 @@ public class GroupPlugin
 		var prefix = "Group";
 		var new_name = "Group1";
 		int num = 1;
-		while (HasGroup(new_name) == true)
+		while (HasGroup(new_name))
 		{
 			new_name = prefix + num;
 			num++;
 		}
-		foreach (Entity entity in (object[])view.SelectedEntities)
+		foreach (Entity entity in view.SelectedEntities)
 		{
 			entity.Tag = new_name;
 			entity.Update();
@@ -304,12 +304,12 @@ public class GroupPlugin
 	static void UnGroup()
 	{
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
-		if (((object[])view.SelectedEntities).Length == 0) 
+		if (view.SelectedEntities.Length == 0) 
 			{
 				ErrorMessage(1);
 				return;
 			}
-		foreach (Entity entity in (object[])view.SelectedEntities)
+		foreach (Entity entity in view.SelectedEntities)
 		{
 			entity.Tag = null;
 			entity.Update();
@@ -347,7 +347,7 @@ public class GroupPlugin
 		// Waits here, pumping messages, until the first pick ends; OnReturnOK and OnReturnCancel
 		// both clear wait. Clearing it anywhere else would start the group pick early.
 		wait = true;
-		while (wait==true)
+		while (wait)
 		{
 			Application.DoEvents();
 		}
@@ -390,7 +390,7 @@ public class GroupPlugin
 	{
 		string name = null;
 		myfile = CamBamUI.MainUI.ActiveView.CADFile;
-		foreach (Entity entity in (object[])view.SelectedEntities)
+		foreach (Entity entity in view.SelectedEntities)
 		{
 			name = entity.Tag;
 		}
