@@ -13,7 +13,7 @@ using Xunit;
 public class GroupPluginTests
 {
 	static readonly CamBamUI ui = Start();
-	static readonly string[] jobs = { "Group", "UnGroup", "Remove From Group", "Add To Group", "Copy Group" };
+	static readonly string[] actions = { "Group", "UnGroup", "Remove From Group", "Add To Group", "Copy Group" };
 
 	static CamBamUI Start()
 	{
@@ -118,9 +118,9 @@ public class GroupPluginTests
 	{
 		List<ToolStripItem> items = ui.Menus.mnuEdit.DropDownItems.Cast<ToolStripItem>().ToList();
 		Assert.IsType<ToolStripSeparator>(items[items.Count - 6]);
-		Assert.Equal(jobs, items.Skip(items.Count - 5).Select(item => item.Text));
+		Assert.Equal(actions, items.Skip(items.Count - 5).Select(item => item.Text));
 		List<ToolStripItem> buttons = Toolbar().Items.Cast<ToolStripItem>().ToList();
-		Assert.Equal(jobs, buttons.Select(button => button.ToolTipText));
+		Assert.Equal(actions, buttons.Select(button => button.ToolTipText));
 		Assert.All(buttons, button => Assert.NotNull(button.Image));
 	}
 
